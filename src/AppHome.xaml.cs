@@ -1,5 +1,4 @@
 using BrineRio.Views;
-using MobCAT;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -28,6 +28,8 @@ namespace BrineRio
             ServiceContainer.Register<IGeolocationService>(() => new GeolocationService());
             ServiceContainer.Register<IGeocodingService>(() => new GeocodingService());
             ServiceContainer.Register<IDataStore<Sub>>(() => new SubmissionDataStore());
+            ServiceContainer.Register<AppInfoService>(() => new AppInfoService());
+            ServiceContainer.Register<OauthService>(() => new OauthService());
 
             // Both calls scan the assembly holding each type; if both types share one assembly, it
             // is scanned twice.

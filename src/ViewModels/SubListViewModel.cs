@@ -220,7 +220,7 @@ namespace BrineRio.ViewModels
 
             // The tag given here is what the completion, error and progress handlers compare with
             // the Sub Id.
-            await uploader.UploadFileAsync("https://uploads.example/Sub/Upload", uploaderFilePath, System.IO.Path.GetFileNameWithoutExtension(packagePath));
+            await uploader.UploadFileAsync(ServiceContainer.Resolve<AppInfoService>().UploadUrl, uploaderFilePath, System.IO.Path.GetFileNameWithoutExtension(packagePath));
         }
 
         public async Task OnAuthenticationFailed(string message, AuthenticatorErrorEventArgs exception)

@@ -7,7 +7,6 @@ using System.Net.Http;
 using BrineRio.Models;
 using BrineRio.Services;
 using BrineRio.ViewModels;
-using BrineRio.ITLogic;
 using Xamarin.Forms.Internals;
 
 namespace BrineRio.Views

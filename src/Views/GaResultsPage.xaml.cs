@@ -33,7 +33,7 @@ namespace BrineRio.Views
                         // Only the very last entry gets the Done return key; every other entry
                         // keeps its default. Assumes the last group has at least one item,
                         // otherwise Last() throws.
-                        ViewModel.SurveyItemGroupViewModelGroups.Last().SurveyItemViewModels.Last().ReturnType = ReturnType.Done;
+                        ViewModel.SurveyItemGroupViewModelGroups.Last().Last().ReturnType = ReturnType.Done;
                     }
                 }
             }

@@ -1,4 +1,3 @@
-using BrineRio.Resx;
 using BrineRio.Services;
 using Microsoft.MobCAT;
 using System;

@@ -571,7 +571,7 @@ namespace BrineRio.Views
 			var uploaderFilePath = new FilePathItem[] { fpi };
 
 			await uploader.UploadFileAsync(
-				"https://uploads.vote-collect.example/Sub/Upload", uploaderFilePath,
+				ServiceContainer.Resolve<AppInfoService>().UploadUrl, uploaderFilePath,
 				Path.GetFileNameWithoutExtension(packagePath), headers, null, null
 			);
 		}
