@@ -27,7 +27,7 @@ namespace BrineRio.Tests
         /// <summary>
         /// A new data folder with the given DataStore.json, the settings of the stand-ins, then App.
         /// </summary>
-        public static App Start(string dataStoreJson = null, string email = "volunteer@example.org", string location = "33.7491,-84.3881", bool serverUp = true)
+        public static App Start(string dataStoreJson = null, string email = "volunteer@example.org", string location = "33.7491,-84.3881", bool serverUp = true, bool welcomeHelp = false)
         {
             Console.SetOut(TextWriter.Synchronized(Output));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "brinerio-tests", Guid.NewGuid().ToString("N")));
@@ -37,7 +37,7 @@ namespace BrineRio.Tests
             if (dataStoreJson != null)
                 File.WriteAllText(Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "DataStore.json"), dataStoreJson);
             AppHost.Answers.Clear();
-            AppHost.Answers["Welcome!"] = false;
+            AppHost.Answers["Welcome!"] = welcomeHelp;
             while (AppHost.Alerts.TryDequeue(out _)) { }
             return AppHost.Start();
         }
