@@ -52,7 +52,7 @@ namespace BrineRio.Services
             Jto.Add("DeviceIdiom", DeviceInfo.Idiom.ToString());
             Jto.Add("DeviceType", DeviceInfo.DeviceType.ToString());
             // Survey answers are nested as JSON arrays instead of being flattened.
-            Jto.Add("SurveyItemGroups", JToken.FromObject(sub.SurveyItemGroups));
+            Jto.Add("SurveyItemGroups", sub.SurveyItemGroups == null ? null : JToken.FromObject(sub.SurveyItemGroups));
 
             String json = Jto.ToString();
 
