@@ -82,23 +82,26 @@ namespace BrineRio.Tests
         public static void Click(Button button) => ((IButtonController)button).SendClicked();
 
         /// <summary>
-        /// The stored submission with the given id, read from DataStore.json once it holds it.
+        /// The submissions in DataStore.json once until holds for them.
         /// </summary>
-        public static JObject Stored(string id, Func<JObject, bool> until)
+        public static JObject[] Stored(Func<JObject[], bool> until)
         {
-            JObject found = null;
+            JObject[] subs = null;
             WaitFor(() =>
             {
                 try
                 {
-                    found = JArray.Parse(File.ReadAllText(Path.Combine(DataFolder, "DataStore.json"))).OfType<JObject>().FirstOrDefault(s => (string)s["Id"] == id);
-                    return until(found);
+                    subs = JArray.Parse(File.ReadAllText(Path.Combine(DataFolder, "DataStore.json"))).OfType<JObject>().ToArray();
+                    return until(subs);
                 }
                 catch (IOException) { return false; }
                 catch (Newtonsoft.Json.JsonException) { return false; }
             }, "DataStore.json");
-            return found;
+            return subs;
         }
+
+        public static JObject Stored(string id, Func<JObject, bool> until) =>
+            Stored(subs => subs.Any(sub => (string)sub["Id"] == id && until(sub))).Single(sub => (string)sub["Id"] == id);
 
         public static T Resolve<T>() => ServiceContainer.Resolve<T>();
     }

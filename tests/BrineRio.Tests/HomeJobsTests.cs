@@ -121,5 +121,87 @@ namespace BrineRio.Tests
             Assert.True(File.Exists(Path.Combine(Harness.DataFolder, "s2", "s2-thumb.jpg")));
             Harness.Stored("s2", sub => (int)sub["UploadStatus"] == (int)SubUploadStatus.Completed);
         }
+    
+        static void Tap(SubCollectionPage home, string id)
+        {
+            var view = Realise(home, Row(home, id));
+            ((TapGestureRecognizer)view.GestureRecognizers.Single()).SendTapped(view);
+        }
+
+        static void Activate(Page page) => ((IMenuItemController)page.ToolbarItems.Single(item => item.Text == "Delete")).Activate();
+
+        [Fact]
+        public void RowOpensItsAnswersReadOnlyAndItsRecording()
+        {
+            var app = Harness.Start($"[{Stored("v1", SubUploadStatus.Completed, "1 A St", Survey)},{Stored("v2", SubUploadStatus.Completed, "1 A St")}]");
+            var home = Home(app);
+            var video = Harness.MakeVideo("v1");
+            Row(home, "v1").Sub.VideoPath = video;
+            Row(home, "v2").Sub.VideoPath = Harness.MakeVideo("v2");
+
+            Tap(home, "v1");
+            var survey = Assert.IsType<GaResultsPage>(Harness.Top(app));
+            Assert.False(survey.ViewModel.IsNew);
+            Assert.True(survey.FindByName<Button>("ViewRecordingButton").IsVisible);
+            var entry = Harness.Find<Entry>(Harness.Realise(survey.FindByName<CollectionView>("cv").ItemTemplate, survey.ViewModel.SurveyItemGroupViewModelGroups[0][0], survey));
+            Assert.Equal("TAB-9", entry.Text);
+            Assert.False(entry.IsEnabled);
+
+            Harness.Click(survey.FindByName<Button>("ViewRecordingButton"));
+            var player = Assert.IsType<PlayVideoResourcePage>(Harness.Top(app));
+            Assert.Equal(video, ((FormsVideoLibrary.ResourceVideoSource)((FormsVideoLibrary.VideoPlayer)player.Content).Source).Path);
+
+            player.Navigation.PopToRootAsync().Wait();
+            Tap(home, "v2");
+            player = Assert.IsType<PlayVideoResourcePage>(Harness.Top(app));
+            Assert.Equal("v2", player.Title);
+        }
+
+        [Fact]
+        public void DeleteOnlyAfterUploadFromStatusSurveyAndVideoPage()
+        {
+            var app = Harness.Start($"[{Stored("d1", SubUploadStatus.Error, "1 A St", Survey)},{Stored("d2", SubUploadStatus.Completed, "2 B St")},"
+                + $"{Stored("d3", SubUploadStatus.Completed, "2 B St", Survey)},{Stored("d4", SubUploadStatus.Completed, "3 C St", @",""VideoPath"":""x.mp4""")}]");
+            var home = Home(app);
+            var groups = home.ViewModel.SubViewModelGroups;
+
+            Tap(home, "d1");
+            Activate(Harness.Top(app));
+            Assert.Contains("Upload Incomplete: Please retry after the recording has been successfully uploaded.", AppHost.Alerts);
+            Harness.Top(app).Navigation.PopAsync().Wait();
+
+            ClickStatus(home, Row(home, "d2"));
+            Assert.Equal(new[] { "d3" }, groups.Single(group => group.Name == "2 B St, Atlanta").Select(row => row.Id));
+
+            Tap(home, "d3");
+            Activate(Harness.Top(app));
+            Assert.IsType<AppHome>(Harness.Top(app));
+
+            Tap(home, "d4");
+            Activate(Assert.IsType<PlayVideoResourcePage>(Harness.Top(app)));
+            Assert.Equal(new[] { "1 A St, Atlanta" }, groups.Select(group => group.Name));
+            Assert.Equal(4, AppHost.Alerts.Count(alert => alert.StartsWith("Delete recording?")) + AppHost.Alerts.Count(alert => alert.StartsWith("Upload Incomplete")));
+            Harness.Stored(subs => subs.Select(sub => (string)sub["Id"]).SequenceEqual(new[] { "d1" }));
+        }
+
+        [Fact]
+        public void NoSubmissionWithoutLocationOrSignIn()
+        {
+            var app = Harness.Start(location: null);
+            var home = Home(app);
+            Harness.Click(home.FindByName<Button>("StartNewSubmissionButton"));
+            Harness.WaitFor(() => Harness.Top(app) is GaResultsPage, "the survey page");
+            Harness.Click(((GaResultsPage)Harness.Top(app)).FindByName<Button>("RecordPollTapeButton"));
+            Harness.WaitFor(() => !home.FindByName<StackLayout>("aiLayout").IsVisible, "the overlay to hide");
+            Assert.Contains("Location Error: Error: Location services are not enabled on device.", AppHost.Alerts);
+            Assert.Empty(home.ViewModel.SubViewModelGroups);
+
+            app = Harness.Start(email: null);
+            home = Home(app);
+            Harness.Click(home.FindByName<Button>("StartNewSubmissionButton"));
+            Assert.Contains("Authentication Failed: No account is signed in on this device.", AppHost.Alerts);
+            Assert.False(home.FindByName<StackLayout>("aiLayout").IsVisible);
+            Assert.Same(home, ((TabbedPage)Harness.Top(app)).CurrentPage);
+        }
     }
 }
