@@ -26,7 +26,7 @@ namespace BrineRio.Views
 
             // Reload only when the help URL differs from the current source, so returning to the
             // page keeps its loaded state and skips the overlay.
-            if (!source.Equals(WebView.Source))
+            if (!source.Equals((WebView.Source as UrlWebViewSource)?.Url))
             {
                 aiLayout.IsVisible = true;
                 ai.IsVisible = true;

@@ -68,6 +68,13 @@ namespace Host
                 e.Modal.SendDisappearing();
                 (app.MainPage.Navigation.ModalStack.LastOrDefault() ?? app.MainPage).SendAppearing();
             };
+            app.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName != nameof(Application.MainPage))
+                    return;
+                Track(app.MainPage);
+                app.MainPage.SendAppearing();
+            };
             Track(app.MainPage);
             app.SendStart();
             app.MainPage.SendAppearing();
