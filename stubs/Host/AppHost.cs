@@ -86,6 +86,8 @@ namespace Host
         /// </summary>
         static void Track(Element element)
         {
+            if (element is Shell shell)
+                ((IShellContentController)shell.CurrentItem.CurrentItem.CurrentItem).GetOrCreateContent();
             foreach (var child in element.LogicalChildren.ToList())
                 Track(child);
             if (element is Page page)
