@@ -9,11 +9,9 @@ namespace Xamarin.Auth
     {
         public Account(string username, IDictionary<string, string> properties)
         {
-            Username = username;
             Properties = new Dictionary<string, string>(properties);
         }
 
-        public string Username { get; }
         public Dictionary<string, string> Properties { get; }
     }
 
@@ -37,22 +35,14 @@ namespace Xamarin.Auth
         public OAuth2Authenticator(string clientId, string scope, Uri authorizeUrl, Uri redirectUrl)
         {
             ClientId = clientId;
-            Scope = scope;
-            AuthorizeUrl = authorizeUrl;
-            RedirectUrl = redirectUrl;
         }
 
         public string ClientId { get; }
-        public string Scope { get; }
-        public Uri AuthorizeUrl { get; }
-        public Uri RedirectUrl { get; }
 
         public event EventHandler<AuthenticatorCompletedEventArgs> Completed;
         public event EventHandler<AuthenticatorErrorEventArgs> Error;
 
         public void OnSucceeded(Account account) => Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(account));
-
-        public void OnCancelled() => Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(null));
 
         public void OnError(string message) => Error?.Invoke(this, new AuthenticatorErrorEventArgs(message));
     }

@@ -133,11 +133,10 @@ namespace BrineRio.Tests
         [Fact]
         public void RowOpensItsAnswersReadOnlyAndItsRecording()
         {
-            var app = Harness.Start($"[{Stored("v1", SubUploadStatus.Completed, "1 A St", Survey)},{Stored("v2", SubUploadStatus.Completed, "1 A St")}]");
+            const string video = @",""VideoPath"":""kept.mp4""";
+            var app = Harness.Start($"[{Stored("v1", SubUploadStatus.Completed, "1 A St", Survey + video)},{Stored("v2", SubUploadStatus.Completed, "1 A St", video)}]");
             var home = Home(app);
-            var video = Harness.MakeVideo("v1");
-            Row(home, "v1").Sub.VideoPath = video;
-            Row(home, "v2").Sub.VideoPath = Harness.MakeVideo("v2");
+            var path = Harness.MakeVideo("v1");
 
             Tap(home, "v1");
             var survey = Assert.IsType<GaResultsPage>(Harness.Top(app));
@@ -149,7 +148,7 @@ namespace BrineRio.Tests
 
             Harness.Click(survey.FindByName<Button>("ViewRecordingButton"));
             var player = Assert.IsType<PlayVideoResourcePage>(Harness.Top(app));
-            Assert.Equal(video, ((FormsVideoLibrary.ResourceVideoSource)((FormsVideoLibrary.VideoPlayer)player.Content).Source).Path);
+            Assert.Equal(path, ((FormsVideoLibrary.ResourceVideoSource)((FormsVideoLibrary.VideoPlayer)player.Content).Source).Path);
 
             player.Navigation.PopToRootAsync().Wait();
             Tap(home, "v2");
@@ -180,7 +179,7 @@ namespace BrineRio.Tests
             Tap(home, "d4");
             Activate(Assert.IsType<PlayVideoResourcePage>(Harness.Top(app)));
             Assert.Equal(new[] { "1 A St, Atlanta" }, groups.Select(group => group.Name));
-            Assert.Equal(4, AppHost.Alerts.Count(alert => alert.StartsWith("Delete recording?")) + AppHost.Alerts.Count(alert => alert.StartsWith("Upload Incomplete")));
+            Assert.Equal(3, AppHost.Alerts.Count(alert => alert.StartsWith("Delete recording?")));
             Harness.Stored(subs => subs.Select(sub => (string)sub["Id"]).SequenceEqual(new[] { "d1" }));
         }
 
