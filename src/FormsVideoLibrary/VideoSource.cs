@@ -9,15 +9,15 @@ namespace FormsVideoLibrary
     /// <summary>
     /// A video file on the device, by its path.
     /// </summary>
-    public class ResourceVideoSource : VideoSource
+    public class FileVideoSource : VideoSource
     {
-        public static readonly BindableProperty PathProperty =
-            BindableProperty.Create(nameof(Path), typeof(string), typeof(ResourceVideoSource));
+        public static readonly BindableProperty FileProperty =
+            BindableProperty.Create(nameof(File), typeof(string), typeof(FileVideoSource));
 
-        public string Path
+        public string File
         {
-            get => (string)GetValue(PathProperty);
-            set => SetValue(PathProperty, value);
+            get => (string)GetValue(FileProperty);
+            set => SetValue(FileProperty, value);
         }
     }
 }

@@ -25,6 +25,9 @@ namespace BrineRio.Services
 
         private readonly string _dataStorePath = FileSystem.AppDataDirectory + "/DataStore.json";
         private List<Sub> items;
+        // Held while the list changes and while it is written, so a save never sees the list
+        // mid-change and two saves never open the file together.
+        private readonly object _itemsLock = new object();
 
         public SubmissionDataStore()
         {
@@ -42,17 +45,18 @@ namespace BrineRio.Services
 
         public Task<bool> SaveAsync()
         {
-            // The write runs in the background and is not awaited, so the returned true only means
-            // it was queued.
-            Task.Run(() =>
+            // The write runs in the background; the returned task ends with it, true once it is
+            // written, and faults when the write fails.
+            return Task.Run(() =>
             {
+                lock (_itemsLock)
                 using (StreamWriter file = File.CreateText(_dataStorePath))
                 {
                     JsonSerializer serializer = new JsonSerializer();
                     serializer.Serialize(file, items);
                 }
+                return true;
             });
-            return Task.FromResult(true);
         }
 
         private Task<bool> LoadAsync()
@@ -109,7 +113,8 @@ namespace BrineRio.Services
 
         public async Task<bool> AddItemAsync(Sub item)
         {
-            items.Add(item);
+            lock (_itemsLock)
+                items.Add(item);
 
             return await SaveAsync();
         }
@@ -118,7 +123,8 @@ namespace BrineRio.Services
         {
             // If no item matches, Remove gets null and the list is unchanged.
             var oldItem = items.Where((Sub arg) => arg.Id == id).FirstOrDefault();
-            items.Remove(oldItem);
+            lock (_itemsLock)
+                items.Remove(oldItem);
 
             return await SaveAsync();
         }
@@ -145,8 +151,11 @@ namespace BrineRio.Services
             var oldItem = items.Where((Sub arg) => arg.Id == item.Id).FirstOrDefault();
             // Replaces by id and moves the item to the end; this does not save, so a SaveAsync
             // call must follow to persist it.
-            items.Remove(oldItem);
-            items.Add(item);
+            lock (_itemsLock)
+            {
+                items.Remove(oldItem);
+                items.Add(item);
+            }
 
             return await Task.FromResult(true);
         }

@@ -76,7 +76,7 @@ namespace BrineRio.Services
                 IMediaService mediaService = ServiceContainer.Resolve<IMediaService>();
                 streamImageSource = (StreamImageSource)mediaService.GenerateThumbImage(video, 1);
             }
-            var thumbStream = await streamImageSource.Stream(default);
+            using var thumbStream = await streamImageSource.Stream(default);
             await File.WriteAllBytesAsync(path + "/" + sub.Id + "/" + sub.Id + "-thumb.jpg", GetBytesFromStream(thumbStream));
 
             //write jto json file

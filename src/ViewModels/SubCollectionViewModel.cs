@@ -150,8 +150,8 @@ namespace BrineRio.ViewModels
 
             try
             {
-                // Clearing before loading means that if loading throws, the list stays empty,
-                // because the exception is swallowed below.
+                // Clearing before loading means that if loading throws, the list stays empty; the
+                // exception is logged below.
                 SubViewModelGroups.Clear();
                 var mainDir = FileSystem.AppDataDirectory;
 
@@ -165,6 +165,7 @@ namespace BrineRio.ViewModels
             }
             catch (Exception ex)
             {
+                Logger.Error(ex);
             }
             finally
             {

@@ -285,6 +285,7 @@ namespace BrineRio.ViewModels
             }
             catch (Exception ex)
             {
+                Logger.Error(ex);
             }
             finally
             {

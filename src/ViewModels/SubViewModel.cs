@@ -69,9 +69,11 @@ namespace BrineRio.ViewModels
         {
             set { 
                 Sub.UploadStatus = value;
-                // The status lives on the Sub, so only the dependent icon is raised.
-                // IsDeleteVisible is not raised here.
+                // The status lives on the Sub, so it and everything derived from it are raised.
+                Raise("UploadStatus");
                 Raise("StatusIcon");
+                Raise("IsDeleteVisible");
+                Raise("UploadProgress");
             }
             get { return this.Sub.UploadStatus; }
         }

@@ -37,6 +37,7 @@ namespace BrineRio.Views
             if (this.aiLayout.IsVisible) return;
 
             this.ai.IsRunning = true;
+            this.ai.IsVisible = true;
             this.aiLayout.IsVisible = true;
             await ServiceContainer.Resolve<OauthService>().AuthenticateAsync(this);
         }

@@ -31,9 +31,9 @@ namespace BrineRio.Views
             // is discarded.
             Content = new FormsVideoLibrary.VideoPlayer()
             {
-                Source = new FormsVideoLibrary.ResourceVideoSource()
+                Source = new FormsVideoLibrary.FileVideoSource()
                 {
-                    Path = videoPath
+                    File = videoPath
                 }
             };
 

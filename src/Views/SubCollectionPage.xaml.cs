@@ -211,7 +211,7 @@ namespace BrineRio.Views
 					break;
 				case SubUploadStatus.Error:
 					// A non-null uploadSub means a retry is already waiting for authentication, so
-					// a second retry request is ignored until that one is consumed.
+					// a second retry request is ignored until that sign-in ends.
 					if (this.uploadSub != null) return;
 					if (await DisplayAlert("Retry upload?", $"Previous error:{svm.FileUploadErrorMessage.IfNullOrWhitespace("Unknown")}\nCode: {svm.FileUploadStatusCode}", "Yes", "No"))
 					{
@@ -325,8 +325,8 @@ namespace BrineRio.Views
 				if (status != PermissionStatus.Granted)
 				{
 					// On iOS this background thread polls the permission once a second. It
-					// continues only on Granted and resets the busy overlay only on Denied. Any
-					// other status keeps it polling.
+					// continues on Granted, keeps polling while the answer is still Unknown and
+					// resets the busy overlay on any other status.
 					new System.Threading.Thread(new System.Threading.ThreadStart(async () =>
 					{
 						while (true)
@@ -339,7 +339,7 @@ namespace BrineRio.Views
 								await Device.InvokeOnMainThreadAsync(() => OnNewSubPopupPageOKContinued(oauthToken, sigs));
 								return;
 							}
-							else if (status == PermissionStatus.Denied)
+							else if (status != PermissionStatus.Unknown)
 							{
 								await Device.InvokeOnMainThreadAsync(() =>
 								{
@@ -579,6 +579,7 @@ namespace BrineRio.Views
 		public async Task OnAuthenticationFailed(string message, Xamarin.Auth.AuthenticatorErrorEventArgs exception)
 		{
 			Device.BeginInvokeOnMainThread(async () => {
+				this.uploadSub = null;
 				aiLayout.IsVisible = false;
 				ai.IsVisible = false;
 				await DisplayAlert("Authentication Failed", message, "OK");
@@ -588,6 +589,7 @@ namespace BrineRio.Views
 		public async Task OnAuthenticationCanceled()
 		{
 			Device.BeginInvokeOnMainThread(async () => {
+				this.uploadSub = null;
 				aiLayout.IsVisible = false;
 				ai.IsVisible = false;
 			});

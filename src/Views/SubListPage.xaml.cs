@@ -25,11 +25,10 @@ namespace BrineRio.Views
             var player = new PlayVideoResourcePage();
             player.Sub = ((SubViewModel)e.Item).Sub;
             
-            // A submission without a local video path has nothing to play, so the tap is ignored
-            // and no modal page is pushed.
-            if (player.Sub.VideoPath.IsNullOrEmpty())
-                return;
-            await this.Navigation.PushModalAsync(player);
+            // A submission without a local video path has nothing to play, so no modal page is
+            // pushed; the row is de-selected either way.
+            if (!player.Sub.VideoPath.IsNullOrEmpty())
+                await this.Navigation.PushModalAsync(player);
 
             // De-select tapped item
             ((ListView)sender).SelectedItem = null;

@@ -108,11 +108,14 @@ namespace BrineRio.Tests
         [Fact]
         public void RetryOfAnErrorRowUploadsItAgain()
         {
-            var app = Harness.Start($"[{Stored("s2", SubUploadStatus.Error, "1 A St", @",""FileUploadErrorMessage"":""Bad Gateway"",""FileUploadStatusCode"":502")}]");
+            var app = Harness.Start($"[{Stored("s2", SubUploadStatus.Error, "1 A St", @",""FileUploadErrorMessage"":""Bad Gateway"",""FileUploadStatusCode"":502")}]", email: null);
             var home = Home(app);
             Harness.MakeVideo("s2");
             var row = Row(home, "s2");
 
+            ClickStatus(home, row);
+            Harness.WaitFor(() => AppHost.Alerts.Contains("Authentication Failed: No account is signed in on this device."), "the failed sign-in");
+            System.Environment.SetEnvironmentVariable("STANDIN_EMAIL", "volunteer@example.org");
             ClickStatus(home, row);
             Assert.Contains("Retry upload?: Previous error:Bad Gateway\nCode: 502", AppHost.Alerts);
             Harness.WaitFor(() => row.UploadStatus == SubUploadStatus.Completed, "the upload");
@@ -148,7 +151,7 @@ namespace BrineRio.Tests
 
             Harness.Click(survey.FindByName<Button>("ViewRecordingButton"));
             var player = Assert.IsType<PlayVideoResourcePage>(Harness.Top(app));
-            Assert.Equal(path, ((FormsVideoLibrary.ResourceVideoSource)((FormsVideoLibrary.VideoPlayer)player.Content).Source).Path);
+            Assert.Equal(path, ((FormsVideoLibrary.FileVideoSource)((FormsVideoLibrary.VideoPlayer)player.Content).Source).File);
 
             player.Navigation.PopToRootAsync().Wait();
             Tap(home, "v2");
@@ -170,15 +173,15 @@ namespace BrineRio.Tests
             Harness.Top(app).Navigation.PopAsync().Wait();
 
             ClickStatus(home, Row(home, "d2"));
-            Assert.Equal(new[] { "d3" }, groups.Single(group => group.Name == "2 B St, Atlanta").Select(row => row.Id));
+            Harness.WaitFor(() => groups.Single(group => group.Name == "2 B St, Atlanta").Select(row => row.Id).SequenceEqual(new[] { "d3" }), "d2 to go");
 
             Tap(home, "d3");
             Activate(Harness.Top(app));
-            Assert.IsType<AppHome>(Harness.Top(app));
+            Harness.WaitFor(() => Harness.Top(app) is AppHome, "the survey page to close");
 
             Tap(home, "d4");
             Activate(Assert.IsType<PlayVideoResourcePage>(Harness.Top(app)));
-            Assert.Equal(new[] { "1 A St, Atlanta" }, groups.Select(group => group.Name));
+            Harness.WaitFor(() => groups.Select(group => group.Name).SequenceEqual(new[] { "1 A St, Atlanta" }), "d4 and its group to go");
             Assert.Equal(3, AppHost.Alerts.Count(alert => alert.StartsWith("Delete recording?")));
             Harness.Stored(subs => subs.Select(sub => (string)sub["Id"]).SequenceEqual(new[] { "d1" }));
         }

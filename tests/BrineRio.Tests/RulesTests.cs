@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BrineRio.Models;
@@ -53,7 +54,7 @@ namespace BrineRio.Tests
         }
 
         [Fact]
-        public async Task StoreLoadMarksInterruptedUploadsForRetry()
+        public async Task StoreMarksInterruptedUploadsForRetryAndSavesEveryChange()
         {
             Harness.Start(@"[{""Id"":""run"",""UploadStatus"":4,""Address"":{""Address1"":""1 A St""}},
                              {""Id"":""failed"",""UploadStatus"":4,""FileUploadErrorMessage"":""Bad Gateway"",""FileUploadStatusCode"":502},
@@ -69,6 +70,15 @@ namespace BrineRio.Tests
             Assert.Equal(SubUploadStatus.InProgress, (await store.GetItemAsync("failed")).UploadStatus);
             Assert.Equal(SubUploadStatus.Completed, (await store.GetItemAsync("done")).UploadStatus);
             Assert.Equal(3, (await store.GetItemsAsync()).Count());
+
+            var saves = new List<Task<bool>>();
+            for (var i = 0; i < 200; i++)
+            {
+                saves.Add(store.AddItemAsync(new Sub { Id = "new" + i }));
+                await Task.Yield();
+            }
+            Assert.All(await Task.WhenAll(saves), Assert.True);
+            Assert.Equal(203, Harness.Stored(subs => true).Length);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace BrineRio.Tests
 
             void ClickStatus(SubViewModel row) => Harness.Click(Harness.Find<Button>(Harness.Realise(listView.ItemTemplate, row, listView)));
             ClickStatus(list[1]);
-            Assert.Equal(new[] { "new" }, list.Select(row => row.Id));
+            Harness.WaitFor(() => list.Select(row => row.Id).SequenceEqual(new[] { "new" }), "the deleted row to go");
 
             Harness.MakeVideo("new");
             ClickStatus(list[0]);
@@ -41,7 +41,7 @@ namespace BrineRio.Tests
 
             listView.NotifyRowTapped(0, null);
             var player = Assert.IsType<PlayVideoResourcePage>(page.Navigation.ModalStack.Last());
-            Assert.Equal(recorded.Sub.VideoPath, ((FormsVideoLibrary.ResourceVideoSource)((FormsVideoLibrary.VideoPlayer)player.Content).Source).Path);
+            Assert.Equal(recorded.Sub.VideoPath, ((FormsVideoLibrary.FileVideoSource)((FormsVideoLibrary.VideoPlayer)player.Content).Source).File);
         }
     }
 }
