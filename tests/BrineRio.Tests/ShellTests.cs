@@ -31,7 +31,7 @@ namespace BrineRio.Tests
             ClickStatus(list[0]);
             Harness.WaitFor(() => list[0].UploadStatus == SubUploadStatus.Completed, "the retried upload");
 
-            Harness.Click(page.FindByName<Button>("yourname"));
+            Harness.Click(page.FindByName<Button>("StartNewSubmissionButton"));
             Harness.WaitFor(() => list.Count == 2 && list[0].UploadStatus == SubUploadStatus.Completed, "the new recording's upload");
             var recorded = list[0];
             Assert.Equal("55 Trinity Ave SW, Atlanta, GA 30303", recorded.Sub.Address.AddressFormatted);
