@@ -249,7 +249,7 @@ namespace BrineRio.ViewModels
             SubList.Remove(svm);
         }
 
-        private void xAddSubmission(Sub submission)
+        private void AddSubInAddressOrder(Sub submission)
         {
             // Keeps the list ordered by formatted address, then by creation date.
             SubList.InsertInPlace(new SubViewModel(submission), (x, y) =>

@@ -154,7 +154,7 @@ namespace BrineRio.Views
 			{
 				// used for old submissions that didn't have groups
 
-				await xHandleItemTapped(svm);
+				await HandleItemWithoutGroupsTapped(svm);
 				return;
 			}
 
@@ -173,7 +173,7 @@ namespace BrineRio.Views
 			}
 		}
 
-		public async Task xHandleItemTapped(SubViewModel svm)
+		public async Task HandleItemWithoutGroupsTapped(SubViewModel svm)
 		{
 			if (svm == null) return;
 
