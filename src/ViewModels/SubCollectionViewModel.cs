@@ -74,7 +74,7 @@ namespace BrineRio.ViewModels
         /// </summary>
         public SubViewModel FindSubViewModel(Sub sub)
         {
-            var addressGroup = SubViewModelGroups.FirstOrDefault(svm0 => svm0.Name.Equals(sub.Address.AddressFormatted));
+            var addressGroup = SubViewModelGroups.FirstOrDefault(group => group.Name.Equals(sub.Address.AddressFormatted));
             if (addressGroup == null) return null;
 
             return addressGroup.FirstOrDefault(svm => svm.Id.Equals(sub.Id));
@@ -87,7 +87,7 @@ namespace BrineRio.ViewModels
 
         public SubViewModelGroup FindSubViewModelGroup(String name)
         {
-            return SubViewModelGroups.FirstOrDefault(svm0 => svm0.Name.Equals(name));
+            return SubViewModelGroups.FirstOrDefault(group => group.Name.Equals(name));
         }
 
         public async Task<SubViewModel> AddSub(Sub sub)
@@ -155,10 +155,10 @@ namespace BrineRio.ViewModels
                 SubViewModelGroups.Clear();
                 var mainDir = FileSystem.AppDataDirectory;
 
-                var temp = await (_dataStore?.GetItemsAsync(false));
+                var subs = await (_dataStore?.GetItemsAsync(false));
 
                 // Now create SubmissionViewModels from the saved stuff.
-                foreach (var sub in temp)
+                foreach (var sub in subs)
                 {
                     AddSubToViewModelGroup(sub);
                 }

@@ -193,7 +193,7 @@ namespace BrineRio.ViewModels
         }
         public async Task UploadSub(Sub sub)
         {
-            var svm = SubList.Where((svm0) => svm0.Id == sub.Id).FirstOrDefault();
+            var svm = SubList.Where((item) => item.Id == sub.Id).FirstOrDefault();
             if (svm == null) return;
 
             await UploadSub(svm);
@@ -275,10 +275,10 @@ namespace BrineRio.ViewModels
                 SubList.Clear();
                 var mainDir = FileSystem.AppDataDirectory;
 
-                var temp = await (_dataStore?.GetItemsAsync(false));
+                var subs = await (_dataStore?.GetItemsAsync(false));
 
                 // Now create SubmissionViewModels from the saved stuff.
-                foreach (var sub in temp)
+                foreach (var sub in subs)
                 {
                     AddSub(sub);
                 }

@@ -58,7 +58,7 @@ namespace BrineRio.ViewModels
         {
             // Title matching is exact. It throws if the collection is unset or a group's Title is
             // null.
-            return SurveyItemGroupViewModelGroups.FirstOrDefault(svm0 => svm0.SurveyItemGroup.Title.Equals(title));
+            return SurveyItemGroupViewModelGroups.FirstOrDefault(group => group.SurveyItemGroup.Title.Equals(title));
         }
     }
 }

@@ -199,23 +199,23 @@ namespace BrineRio.Views
 			var button = (Button)sender;
 			var subs = ServiceContainer.Resolve<IDataStore<Sub>>();
 			// The button's CommandParameter is bound to the sub Id in the item template.
-			var svm = await subs.GetItemAsync((string)button.CommandParameter);
+			var sub = await subs.GetItemAsync((string)button.CommandParameter);
 
-			switch (svm.UploadStatus)
+			switch (sub.UploadStatus)
 			{
 				case SubUploadStatus.Completed:
 					if (await DisplayAlert("Delete recording?", "This will only delete the copy of the recording on this device. The uploaded copy of this recording will not be affected.", "Yes", "No"))
 					{
-						await ViewModel.DeleteSub(svm);
+						await ViewModel.DeleteSub(sub);
 					}
 					break;
 				case SubUploadStatus.Error:
 					// A non-null uploadSub means a retry is already waiting for authentication, so
 					// a second retry request is ignored until that sign-in ends.
 					if (this.uploadSub != null) return;
-					if (await DisplayAlert("Retry upload?", $"Previous error:{svm.FileUploadErrorMessage.IfNullOrWhitespace("Unknown")}\nCode: {svm.FileUploadStatusCode}", "Yes", "No"))
+					if (await DisplayAlert("Retry upload?", $"Previous error:{sub.FileUploadErrorMessage.IfNullOrWhitespace("Unknown")}\nCode: {sub.FileUploadStatusCode}", "Yes", "No"))
 					{
-						this.uploadSub = svm;
+						this.uploadSub = sub;
 						await ServiceContainer.Resolve<OauthService>().AuthenticateAsync(this);
 					}
 					break;
@@ -248,9 +248,9 @@ namespace BrineRio.Views
 				{
 					// The field is cleared before the upload is awaited, so a further retry can be
 					// queued while this upload runs.
-					var svm = this.uploadSub;
+					var sub = this.uploadSub;
 					this.uploadSub = null;
-					await UploadSub(svm);
+					await UploadSub(sub);
 				}
 				else
 				{
@@ -743,8 +743,8 @@ namespace BrineRio.Views
 
 			await DisplayAlert("App Update Required", "Please update the app to continue.", "OK");
 
-			var surveyService = ServiceContainer.Resolve<AppInfoService>();
-			var url = surveyService.UpdateUrl;
+			var appInfoService = ServiceContainer.Resolve<AppInfoService>();
+			var url = appInfoService.UpdateUrl;
 			await Browser.OpenAsync(new Uri(url));
 		}
 	}
