@@ -153,7 +153,6 @@ namespace BrineRio.ViewModels
                 // Clearing before loading means that if loading throws, the list stays empty; the
                 // exception is logged below.
                 SubViewModelGroups.Clear();
-                var mainDir = FileSystem.AppDataDirectory;
 
                 var subs = await (_dataStore?.GetItemsAsync(false));
 

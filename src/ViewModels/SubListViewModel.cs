@@ -273,7 +273,6 @@ namespace BrineRio.ViewModels
             try
             {
                 SubList.Clear();
-                var mainDir = FileSystem.AppDataDirectory;
 
                 var subs = await (_dataStore?.GetItemsAsync(false));
 

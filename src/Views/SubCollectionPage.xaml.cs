@@ -98,9 +98,9 @@ namespace BrineRio.Views
 							// 0.1 ahead of the stored value. For example, with 0.30 stored, a
 							// report of 45% gives 0.45 > 0.40 and is applied, while 38% is
 							// dropped. Completion sets 1.0 separately.
-							if (svm.UploadProgress + 0.1 < (double)uploadProgress.Percentage * 0.01)
+							if (svm.UploadProgress + 0.1 < uploadProgress.Percentage * 0.01)
 							{
-								svm.UploadProgress = (double)uploadProgress.Percentage * 0.01;
+								svm.UploadProgress = uploadProgress.Percentage * 0.01;
 								Logger.Info($"{uploadProgress.Tag} - {uploadProgress.TotalBytesSent} - {uploadProgress.Percentage}");
 							}
 							break;
@@ -353,7 +353,7 @@ namespace BrineRio.Views
 
 					// The method returns here; the submission carries on from the polling thread
 					// above once permission is granted.
-					var results = await CrossPermissions.Current.RequestPermissionAsync<LocationPermission>();
+					await CrossPermissions.Current.RequestPermissionAsync<LocationPermission>();
 					return;
 				}
 			}
@@ -493,12 +493,10 @@ namespace BrineRio.Views
 				await UploadSub(svm);
 			} catch (AggregateException exc)
 			{
-				Exception lastExc = exc;
 				foreach (var inner in exc.InnerExceptions)
 				{
 					await Application.Current.MainPage.DisplayAlert("Video Processing Error", inner.Message, "OK");
 					Logger.Error(exc);
-					lastExc = inner;
 				}
 				if (sub != null)
 				{
@@ -566,8 +564,6 @@ namespace BrineRio.Views
 			};
 
 			var fpi = new FilePathItem("uploads",  packagePath);
-			var fi = new FileInfo(fpi.Path);
-			var length = fi.Length;
 			var uploaderFilePath = new FilePathItem[] { fpi };
 
 			await uploader.UploadFileAsync(
