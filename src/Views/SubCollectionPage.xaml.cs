@@ -536,7 +536,7 @@ namespace BrineRio.Views
 			{
 				svm.UploadStatus = SubUploadStatus.Error;
 				svm.Sub.FileUploadErrorMessage = "App update required.";
-				svm.Sub.FileUploadStatusCode = 400;
+				svm.Sub.FileUploadStatusCode = (int)System.Net.HttpStatusCode.BadRequest;
 				svm.UploadProgress = 0.0;
 				await dataStore.SaveAsync();
 				return;
