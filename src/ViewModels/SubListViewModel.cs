@@ -57,11 +57,11 @@ namespace BrineRio.ViewModels
 
             // Uploads are matched to rows by Tag. UploadSub passes the package file name without
             // extension as the tag, so this relies on that name equalling the Sub Id.
-            CrossFileUploader.Current.FileUploadCompleted += (object sender, FileUploadResponse uploadProgress) =>
+            CrossFileUploader.Current.FileUploadCompleted += (object sender, FileUploadResponse uploadResponse) =>
             {
                 foreach (var svm in SubList)
                 {
-                    if (svm.Id.Equals(uploadProgress.Tag))
+                    if (svm.Id.Equals(uploadResponse.Tag))
                     {
                         svm.UploadStatus = SubUploadStatus.Completed;
                         svm.UploadProgress = 1.0;
@@ -72,27 +72,27 @@ namespace BrineRio.ViewModels
                     }
                 }
 
-                Logger.Info($"{uploadProgress.Tag} - completed");
+                Logger.Info($"{uploadResponse.Tag} - completed");
             };
 
-            CrossFileUploader.Current.FileUploadError += (object sender, FileUploadResponse uploadProgress) =>
+            CrossFileUploader.Current.FileUploadError += (object sender, FileUploadResponse uploadResponse) =>
             {
                 foreach (var svm in SubList)
                 {
-                    if (svm.Id.Equals(uploadProgress.Tag))
+                    if (svm.Id.Equals(uploadResponse.Tag))
                     {
                         svm.UploadStatus = SubUploadStatus.Error;
                         // The error text and status code are kept on the Sub so they survive a
                         // reload; UploadSub clears them on retry.
-                        svm.Sub.FileUploadErrorMessage = uploadProgress.Message;
-                        svm.Sub.FileUploadStatusCode = uploadProgress.StatusCode;
+                        svm.Sub.FileUploadErrorMessage = uploadResponse.Message;
+                        svm.Sub.FileUploadStatusCode = uploadResponse.StatusCode;
                         svm.UploadProgress = 0.0;
                         _dataStore.SaveAsync();
                         break;
                     }
                 }
 
-                Logger.Info($"{uploadProgress.Tag} - error: [{uploadProgress.StatusCode}] {uploadProgress.Message}");
+                Logger.Info($"{uploadResponse.Tag} - error: [{uploadResponse.StatusCode}] {uploadResponse.Message}");
             };
 
             CrossFileUploader.Current.FileUploadProgress += (object sender, FileUploadProgress uploadProgress) =>

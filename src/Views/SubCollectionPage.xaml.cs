@@ -46,7 +46,7 @@ namespace BrineRio.Views
 			// Uploader events are matched to rows by comparing the event Tag with the sub Id.
 			// UploadSub passes the package file name without its extension as the tag, so the
 			// package file must be named after the sub Id or no row will match.
-			CrossFileUploader.Current.FileUploadCompleted += (object sender, FileUploadResponse uploadProgress) =>
+			CrossFileUploader.Current.FileUploadCompleted += (object sender, FileUploadResponse uploadResponse) =>
 			{
 				foreach (var g in ViewModel.SubViewModelGroups)
 				{
@@ -54,7 +54,7 @@ namespace BrineRio.Views
 					{
 						// This break only leaves the inner loop; the outer loop still scans the
 						// remaining groups.
-						if (svm.Id.Equals(uploadProgress.Tag))
+						if (svm.Id.Equals(uploadResponse.Tag))
 						{
 							svm.UploadStatus = SubUploadStatus.Completed;
 							svm.UploadProgress = 1.0;
@@ -64,26 +64,26 @@ namespace BrineRio.Views
 						}
 					}
 				}
-				Logger.Info($"{uploadProgress.Tag} - completed");
+				Logger.Info($"{uploadResponse.Tag} - completed");
 			};
 
-			CrossFileUploader.Current.FileUploadError += (object sender, FileUploadResponse uploadProgress) => {
+			CrossFileUploader.Current.FileUploadError += (object sender, FileUploadResponse uploadResponse) => {
 				foreach (var g in ViewModel.SubViewModelGroups)
 				{
 					foreach (var svm in g)
 					{
-						if (svm.Id.Equals(uploadProgress.Tag))
+						if (svm.Id.Equals(uploadResponse.Tag))
 						{
 							svm.UploadStatus = SubUploadStatus.Error;
-							svm.Sub.FileUploadErrorMessage = uploadProgress.Message;
-							svm.Sub.FileUploadStatusCode = uploadProgress.StatusCode;
+							svm.Sub.FileUploadErrorMessage = uploadResponse.Message;
+							svm.Sub.FileUploadStatusCode = uploadResponse.StatusCode;
 							svm.UploadProgress = 0.0;
 							dataStore.SaveAsync();
 							break;
 						}
 					}
 				}
-				Logger.Info($"{uploadProgress.Tag} - error: [{uploadProgress.StatusCode}] {uploadProgress.Message}");
+				Logger.Info($"{uploadResponse.Tag} - error: [{uploadResponse.StatusCode}] {uploadResponse.Message}");
 			};
 
 			CrossFileUploader.Current.FileUploadProgress += (object sender, FileUploadProgress uploadProgress) => {
